@@ -129,6 +129,7 @@ namespace DownloadOmni
                 var respStatusCode = (int)webResponse.StatusCode;
                 var sr = new StreamReader(webResponse.GetResponseStream(), Encoding.UTF8);
                 var responseData = sr.ReadToEnd();
+                webResponse.Close();
                 responseJson = responseData;
                 return true;
             }
