@@ -13,10 +13,10 @@ class Handler(BaseHTTPRequestHandler):
         index = req["NGOGetDocumentBDO"]["docIndex"]
         doc = {}
         for file in os.listdir(FOLDER):
-            if file.split("_", 1)[0] == index:
+            file_index, _, name = file.partition("_")
+            if file_index == index:
                 with open(os.path.join(FOLDER, file), "rb") as f:
                     content = f.read()
-                name = file.split("_", 1)[1]
                 doc = {"documentName": name, "documentType": os.path.splitext(name)[1].lstrip("."),
                        "documentSize": str(len(content)), "docContent": base64.b64encode(content).decode()}
         body = json.dumps({"NGOGetDocumentBDOResponse": doc}).encode()
