@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.ServiceModel;
+using System.ServiceModel.Web;
 using System.Text;
 using System.Net;
 using System.IO;
@@ -56,7 +57,12 @@ namespace DownloadOmni
             param.Add("@RequestMessage", requestLogJson);
             int insertServiceLogs = dal.execute_sprc_with_return("sp_TPA_InsertServiceLog", param);
             string responseJson = string.Empty;
-            IssueApi(requestjson, ref responseJson, endpoint);
+            if (!IssueApi(requestjson, ref responseJson, endpoint))
+            {
+                WebOperationContext.Current.OutgoingResponse.StatusCode = HttpStatusCode.BadGateway;
+                WebOperationContext.Current.OutgoingResponse.StatusDescription = responseJson;
+                return null;
+            }
             OmniDocResp omnidocResp = new OmniDocResp();
             omnidocResp.NGOGetDocumentBDOResponse = new NGOGetDocumentBDOResponse();
             omnidocResp = JsonConvert.DeserializeObject<OmniDocResp>(responseJson);

@@ -26,6 +26,8 @@ namespace DownloadOmni.Tests
             Assert.Equal("pixel.gif", response.FileName);
             string file = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "..", "stubs", "docs", "1002_pixel.gif");
             Assert.Equal(File.ReadAllBytes(file), response.ByteArray);
+            WebException error = Assert.Throws<WebException>(() => Download("9999"));
+            Assert.Equal(HttpStatusCode.BadGateway, ((HttpWebResponse)error.Response).StatusCode);
         }
 
         [Fact]
