@@ -30,7 +30,7 @@ namespace DownloadOmni
             param.Clear();
             param.Add("@RequestUri", "https://esbsit.example/DownloadOmni/Service1.svc/DownloadOmnni");
             param.Add("@RequestMessage", JsonConvert.SerializeObject(req, Newtonsoft.Json.Formatting.Indented));
-            int insertServiceLog = dal.execute_sprc_with_return("sp_TPA_InsertServiceLog", param);
+            int requestLogId = dal.execute_sprc_with_return("sp_TPA_InsertServiceLog", param);
             OmniDocReq omniDocSearch = new OmniDocReq();
             NGOGetDocumentBDO nGOGetDocumentBDO = new NGOGetDocumentBDO();
             nGOGetDocumentBDO.docIndex = req.DownloadRequest[0]?.OmniDocImageIndex;
@@ -55,7 +55,7 @@ namespace DownloadOmni
             param.Clear();
             param.Add("@RequestUri", endpoint);
             param.Add("@RequestMessage", requestLogJson);
-            int insertServiceLogs = dal.execute_sprc_with_return("sp_TPA_InsertServiceLog", param);
+            int omniDocLogId = dal.execute_sprc_with_return("sp_TPA_InsertServiceLog", param);
             string responseJson = string.Empty;
             if (!IssueApi(requestjson, ref responseJson, endpoint))
             {
@@ -76,7 +76,7 @@ namespace DownloadOmni
             omnidocRespLog.NGOGetDocumentBDOResponse.documentSize = omnidocResp.NGOGetDocumentBDOResponse.documentSize;
             string responseMessageJson = JsonConvert.SerializeObject(omnidocRespLog);
             param.Clear();
-            param.Add("@Id", insertServiceLogs);
+            param.Add("@Id", omniDocLogId);
             param.Add("@ResMessage", responseMessageJson);
             dal.execute_sprc("SP_UpdateLogs", param);
 
@@ -99,7 +99,7 @@ namespace DownloadOmni
             downloadRespLog.FileName = omnidocResp.NGOGetDocumentBDOResponse.documentName;
             responseMessageJson = JsonConvert.SerializeObject(respStructLog);
             param.Clear();
-            param.Add("@Id", insertServiceLog);
+            param.Add("@Id", requestLogId);
             param.Add("@ResMessage", responseMessageJson);
             dal.execute_sprc("SP_UpdateLogs", param);
             return respStruct;
