@@ -115,8 +115,7 @@ namespace DownloadOmni
                 httpWebRequest.Proxy = null;
                 httpWebRequest.ProtocolVersion = HttpVersion.Version11;
                 httpWebRequest.ContentType = "application/json";
-                string data = requestJson;
-                httpWebRequest.ContentLength = Encoding.UTF8.GetByteCount(data);
+                httpWebRequest.ContentLength = Encoding.UTF8.GetByteCount(requestJson);
                 httpWebRequest.Timeout = 300000;
 
                 using (var stream = httpWebRequest.GetRequestStream())
@@ -126,17 +125,15 @@ namespace DownloadOmni
                         return false;
                     }
 
-                    byte[] bytes = Encoding.UTF8.GetBytes(data);
+                    byte[] bytes = Encoding.UTF8.GetBytes(requestJson);
                     stream.Write(bytes, 0, bytes.Length);
                     stream.Close();
                 }
 
                 HttpWebResponse webResponse = (HttpWebResponse)httpWebRequest.GetResponse();
-                var respStatusCode = (int)webResponse.StatusCode;
                 var sr = new StreamReader(webResponse.GetResponseStream(), Encoding.UTF8);
-                var responseData = sr.ReadToEnd();
+                responseJson = sr.ReadToEnd();
                 webResponse.Close();
-                responseJson = responseData;
                 return true;
             }
             catch (Exception ex)
