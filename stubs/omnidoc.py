@@ -11,16 +11,16 @@ class Handler(BaseHTTPRequestHandler):
     def do_POST(self):
         req = json.loads(self.rfile.read(int(self.headers["Content-Length"])))
         index = req["NGOGetDocumentBDO"]["docIndex"]
-        status, doc = 404, {}
+        doc = {}
         for file in os.listdir(FOLDER):
             file_index, _, name = file.partition("_")
             if file_index == index:
                 with open(os.path.join(FOLDER, file), "rb") as f:
                     content = f.read()
-                status, doc = 200, {"documentName": name, "documentType": os.path.splitext(name)[1].lstrip("."),
-                                    "documentSize": str(len(content)), "docContent": base64.b64encode(content).decode()}
+                doc = {"documentName": name, "documentType": os.path.splitext(name)[1].lstrip("."),
+                       "documentSize": str(len(content)), "docContent": base64.b64encode(content).decode()}
         body = json.dumps({"NGOGetDocumentBDOResponse": doc}).encode()
-        self.send_response(status)
+        self.send_response(200 if doc else 404)
         self.send_header("Content-Type", "application/json")
         self.send_header("Content-Length", str(len(body)))
         self.end_headers()
